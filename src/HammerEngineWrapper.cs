@@ -816,7 +816,7 @@ namespace Syrofen.Calculations.Hammer.Domain
 
       ArrayList curves1 = null, curves2 = null;
       QuadrantCurveTextFileReader curve4QReader = new QuadrantCurveTextFileReader();
-      curve4QReader.LoadQuadrantCurveData(ApplicationPath, ref curves1, ref curves2, true);
+      curve4QReader.LoadQuadrantCurveData(ApplicationPath, out curves1, out curves2, true);
 
       QuadrantCurveWriter writer = new QuadrantCurveWriter();
       writer.Generate4QuadrantCurveFile(tempTraceFilename, curves1, curves2);

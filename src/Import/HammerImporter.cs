@@ -984,7 +984,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import
                     else
                         if (code == VP_PRESSURE)
                     {
-                        double vapourPressure = ReadFloat();
+                        float vapourPressure = ReadFloat();
                         category.VapourPressure = vapourPressure;
                     }
                     else

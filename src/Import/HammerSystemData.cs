@@ -819,14 +819,14 @@ namespace Syrofen.Calculations.Hammer.Domain.Import
       /// <summary>
       /// Only DarcyWeisbach maps to itself; every other friction method maps to HazenWilliams.
       /// </summary>
-      public Syrofen.Water.HAMMER.Integration.EpaNetEngine_FrictionMethodEnum GetWTRGFrictionMethod()
+      public Syrofen.Domain.ModelingObjects.Water.EpaNetEngine_FrictionMethodEnum GetWTRGFrictionMethod()
       {
          switch (this.m_SteadyStateFrictionMethod)
          {
             case HammerFrictionMethod.DarcyWeisbach:
-               return Syrofen.Water.HAMMER.Integration.EpaNetEngine_FrictionMethodEnum.DarcyWeisbach;
+               return Syrofen.Domain.ModelingObjects.Water.EpaNetEngine_FrictionMethodEnum.Darcy_Weisbach;
             default:
-               return Water.HAMMER.Integration.EpaNetEngine_FrictionMethodEnum.HazenWilliams;
+               return Syrofen.Domain.ModelingObjects.Water.EpaNetEngine_FrictionMethodEnum.Hazen_Williams;
          }
       }
 

@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.IO;
+using Syrofen.Calculations.Hammer.Domain.Import;
+using Syrofen.Domain;
+using Syrofen.Support.User;
+
+namespace Syrofen.Calculations.Hammer.Example
+{
+	/// <summary>
+	/// Does the host application's part: makes a domain data set, imports the model file named on
+	/// the command line into it and shows what the import made.
+	/// </summary>
+	public static class Program
+	{
+		private static readonly int[] s_ElementTypeIDs = { 55, 56, 60, 61, 64, 65, 68, 69, 300, 301, 302, 303, 305, 306, 307, 308, 309, 310, 321 };
+		private static readonly string[] s_ElementTypeNames = { "junction", "reservoir", "FCV", "TCV", "PRV", "PSV", "pump", "pipe", "turbine", "air valve",
+			"gas vessel", "SAV/SRV", "discharge to atmosphere", "rupture disk", "orifice", "surge tank", "check valve", "valve", "periodic head/flow" };
+
+		public static int Main(string[] args)
+		{
+			if (args.Length != 1)
+			{
+				Console.Error.WriteLine("usage: Example <model file>");
+				return 2;
+			}
+
+			try
+			{
+				string modelFile = args[0];
+				HammerImporter importer = new HammerImporter();
+				Console.WriteLine("Model: {0} ({1} units)", Path.GetFileName(modelFile), importer.ReadUnitSystem(modelFile));
+
+				DomainDataSet dataSet = new DomainDataSet();
+				ArrayList notifications;
+				importer.ImportHammerFile(modelFile, new HammerDomainBuilder(dataSet), new NullProgressIndicator(), out notifications);
+
+				for (int i = 0; i < s_ElementTypeIDs.Length; i++)
+				{
+					IDomainElementManager manager = dataSet.DomainElementManager(s_ElementTypeIDs[i]);
+					if (manager.Count > 0)
+						Console.WriteLine("  {0,-24} {1,3}: {2}", s_ElementTypeNames[i], manager.Count, string.Join(", ", Labels(manager)));
+				}
+				Console.WriteLine("Import notifications: {0}", notifications.Count);
+				foreach (IUserNotification notification in notifications)
+					Console.WriteLine("  {0}", notification);
+				return 0;
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("error: {0}", e.Message);
+				return 1;
+			}
+		}
+
+		private static string[] Labels(IDomainElementManager manager)
+		{
+			ArrayList labels = new ArrayList(manager.ModelingElementField("Label").GetValues().Values);
+			labels.Sort();
+			return (string[])labels.ToArray(typeof(string));
+		}
+	}
+}
