@@ -1,15 +1,22 @@
 using System;
 using System.Collections;
 using System.IO;
+using Syrofen.Calculations.Hammer.Domain;
 using Syrofen.Calculations.Hammer.Domain.Import;
+using Syrofen.Calculations.Support;
 using Syrofen.Domain;
+using Syrofen.Framework.Manager;
+using Syrofen.Idaho.HAMMER.Integration;
+using Syrofen.LicensingFacade;
+using Syrofen.Support.Units;
 using Syrofen.Support.User;
 
 namespace Syrofen.Calculations.Hammer.Example
 {
 	/// <summary>
 	/// Does the host application's part: makes a domain data set, imports the model file named on
-	/// the command line into it and shows what the import made.
+	/// the command line into it and shows what the import made, then has the transient engine
+	/// estimate the time step and run the scenario, and shows what came back.
 	/// </summary>
 	public static class Program
 	{
@@ -29,7 +36,8 @@ namespace Syrofen.Calculations.Hammer.Example
 			{
 				string modelFile = args[0];
 				HammerImporter importer = new HammerImporter();
-				Console.WriteLine("Model: {0} ({1} units)", Path.GetFileName(modelFile), importer.ReadUnitSystem(modelFile));
+				UnitSystem unitSystem = importer.ReadUnitSystem(modelFile);
+				Console.WriteLine("Model: {0} ({1} units)", Path.GetFileName(modelFile), unitSystem);
 
 				DomainDataSet dataSet = new DomainDataSet();
 				ArrayList notifications;
@@ -43,6 +51,32 @@ namespace Syrofen.Calculations.Hammer.Example
 				}
 				Console.WriteLine("Import notifications: {0}", notifications.Count);
 				foreach (IUserNotification notification in notifications)
+					Console.WriteLine("  {0}", notification);
+
+				int scenarioID = dataSet.ScenarioManager.ActiveScenarioID;
+				HammerNumericalEngine engine = new HammerNumericalEngine(dataSet, "HammerNumericalEngine");
+				engine.SetUnitReference(new NumericPresentationManager(unitSystem));
+				TimestepInfo timestep = engine.RunTimestepCalculator(scenarioID, new NullProgressIndicator());
+				Console.WriteLine("Estimated time step: {0} s, with {1} of {2} pipes included", timestep.Timestep, timestep.IncludedPipeCount, dataSet.DomainElementManager(69).Count);
+
+				engine.SetLicensingInfo(new License());
+				ModelingElementCollection scenarios = new ModelingElementCollection();
+				scenarios.Add(dataSet.ScenarioManager.Element(scenarioID));
+				IUserNotification[] runNotifications = new IUserNotification[0];
+				try
+				{
+					engine.Run(scenarios);
+				}
+				catch (EngineFatalErrorException e)
+				{
+					runNotifications = e.UserNotifications;
+				}
+				catch (EngineWarningsException e)
+				{
+					runNotifications = e.UserNotifications;
+				}
+				Console.WriteLine("Transient run notifications: {0}", runNotifications.Length);
+				foreach (IUserNotification notification in runNotifications)
 					Console.WriteLine("  {0}", notification);
 				return 0;
 			}

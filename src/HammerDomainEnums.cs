@@ -58,6 +58,26 @@ namespace Syrofen.Calculations.Hammer.Domain
 
 	#endregion
 
+	#region Results
+
+	/// <summary>The result files of a scenario, by extension: hof, hmr, rpt and hut.</summary>
+	public enum HammerResultFileType
+	{
+		JavaResults,
+		Hammer,
+		Report,
+		WaterGemsResults
+	}
+
+	/// <summary>The kind of a gas pocket along a pipe.</summary>
+	public enum TypeOfVolumeEnum
+	{
+		Air,
+		Vapor
+	}
+
+	#endregion
+
 	#region Elements
 
 	public enum AirValveTypeEnum

@@ -106,6 +106,39 @@ namespace Syrofen.Calculations.Hammer.Domain
     }
 
     #region Main Steps of Engine Run Process
+    /// <summary>
+    /// Runs the transient analysis of a scenario, step by step: exports the INP file into the
+    /// run's working folder (and stops there when only validating), has the preprocessor make the
+    /// engine input, runs the engine, then writes the binary results (.hmr) and the viewer file
+    /// (.hof). The working folder and the report (.rpt), log (.hut) and viewer files are named
+    /// after the .hmr file without its extension.
+    /// </summary>
+    /// <returns>True when every step succeeded.</returns>
+    public bool Run(INumericalEngineInput engineInput, string hammerResultFilename, int scenarioID, IProgressIndicator loaderProgressIndicator, IProgressIndicator resultProgressIndicator)
+    {
+      string projectBaseFilename = Path.Combine(Path.GetDirectoryName(hammerResultFilename), Path.GetFileNameWithoutExtension(hammerResultFilename));
+      string calculationPath = Directory.CreateDirectory(projectBaseFilename + ".calc").FullName;
+      string inpFilename = Path.Combine(calculationPath, Path.GetFileName(projectBaseFilename) + ".inp");
+
+      HammerIndexToIDManager indexToIdManager;
+      if (!CreateHammerINPFile(engineInput, DomainDataSet, scenarioID, inpFilename, loaderProgressIndicator, out indexToIdManager, false))
+        return false;
+      if (m_ValidateOnly)
+        return true;
+
+      // The engine takes no arguments: it reads its input under this fixed name in its working
+      // folder.
+      string engineInputFilename;
+      if (!RunMiddlewareToGenerateEngineInput(inpFilename, "Forhyd", out engineInputFilename))
+        return false;
+      if (!RunHammerFortranEngine(engineInput, engineInputFilename, projectBaseFilename, indexToIdManager, resultProgressIndicator, inpFilename))
+        return false;
+
+      IHammerEngineResultData engineData = new HammerEngineResultData(calculationPath, indexToIdManager);
+      return ImportHammerResults(DomainDataSet, engineData, scenarioID, hammerResultFilename, calculationPath, resultProgressIndicator)
+        && BuildHOFFile(DomainDataSet, engineData, projectBaseFilename + ".hof", calculationPath, resultProgressIndicator, ShouldGenerateAnimationData(DomainDataSet, scenarioID));
+    }
+
     private bool CreateHammerINPFile(INumericalEngineInput engineInput, IDomainDataSet dataSet, int scenarioID, string filename, IProgressIndicator loaderProgressIndicator, out HammerIndexToIDManager indexToIdManager, bool exportForTimestepCalculator)
     {
       IScenario scenarioToUse = (IScenario)dataSet.ScenarioManager.Element(scenarioID);
@@ -619,7 +652,7 @@ namespace Syrofen.Calculations.Hammer.Domain
               if (check_valve)
                 strBuilder.Append("CV");
 
-              newStringLength = label.Length;
+              newStringLength = label.Length + (check_valve ? 2 : 0);
             }
             else
             {

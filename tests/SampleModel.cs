@@ -1,4 +1,4 @@
-using Syrofen.Calculations.Hammer.Support;
+using Syrofen.Idaho.HAMMER.Integration;
 
 namespace Syrofen.Calculations.Hammer.Tests
 {
@@ -11,12 +11,12 @@ namespace Syrofen.Calculations.Hammer.Tests
 	{
 		public const int RESERVOIR = 5, SURGE_TANK = 20, PUMP_WITH_CURVE = 14, VALVE_WITH_LINEAR_AREA_CHANGE = 17, JUNCTION = 1;
 
-		public static ModelFileWriter PumpStation(int unitSystem = 0, float p4WaveSpeed = 3500f)
+		public static ModelFileWriter PumpStation(int unitSystem = 0, float waveSpeed = 3500f, float p4WaveSpeed = 3500f)
 		{
 			ModelFileWriter file = new ModelFileWriter();
 
 			file.Begin(1).String(16, "Pump station")          // model settings
-				.Float(21, 3500f)                          // wave speed
+				.Float(21, waveSpeed)                      // wave speed
 				.Float(19, 1f)                             // specific gravity
 				.Float(14, 1.217e-5f)                      // kinematic viscosity
 				.Int(20, 0).Int(18, 20)                    // run for 20 s

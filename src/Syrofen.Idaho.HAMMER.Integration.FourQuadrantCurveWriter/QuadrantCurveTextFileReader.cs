@@ -30,10 +30,13 @@ namespace Syrofen.Idaho.HAMMER.Integration.FourQuadrantCurveWriter
 					continue;
 				int specificSpeedUS = int.Parse(tokens[1], CultureInfo.InvariantCulture);
 				int specificSpeedSI = int.Parse(tokens[2], CultureInfo.InvariantCulture);
+				double[] values = new double[tokens.Length - 3];
+				for (int i = 0; i < values.Length; i++)
+					values[i] = double.Parse(tokens[i + 3], CultureInfo.InvariantCulture);
 				if (tokens[0] == "PUMP")
-					pumpCurves.Add(new QuadrantPumpCurveData(specificSpeedUS, specificSpeedSI));
+					pumpCurves.Add(new QuadrantPumpCurveData(specificSpeedUS, specificSpeedSI, values));
 				else if (tokens[0] == "TURBINE" && loadPumpAndTurbine)
-					turbineCurves.Add(new QuadrantTurbineCurveData(specificSpeedUS, specificSpeedSI));
+					turbineCurves.Add(new QuadrantTurbineCurveData(specificSpeedUS, specificSpeedSI, values));
 			}
 		}
 	}
@@ -41,26 +44,34 @@ namespace Syrofen.Idaho.HAMMER.Integration.FourQuadrantCurveWriter
 	/// <summary>The four-quadrant curve of a pump of one specific speed.</summary>
 	public class QuadrantPumpCurveData
 	{
-		public QuadrantPumpCurveData(int specificSpeedUS, int specificSpeedSI)
+		public QuadrantPumpCurveData(int specificSpeedUS, int specificSpeedSI, double[] values)
 		{
 			SpecificSpeedUS = specificSpeedUS;
 			SpecificSpeedSI = specificSpeedSI;
+			Values = values;
 		}
 
 		public int SpecificSpeedUS { get; private set; }
 		public int SpecificSpeedSI { get; private set; }
+
+		/// <summary>The head values, then the torque values, at the file's angles.</summary>
+		public double[] Values { get; private set; }
 	}
 
 	/// <summary>The four-quadrant curve of a turbine of one specific speed.</summary>
 	public class QuadrantTurbineCurveData
 	{
-		public QuadrantTurbineCurveData(int specificSpeedUS, int specificSpeedSI)
+		public QuadrantTurbineCurveData(int specificSpeedUS, int specificSpeedSI, double[] values)
 		{
 			SpecificSpeedUS = specificSpeedUS;
 			SpecificSpeedSI = specificSpeedSI;
+			Values = values;
 		}
 
 		public int SpecificSpeedUS { get; private set; }
 		public int SpecificSpeedSI { get; private set; }
+
+		/// <summary>The head values, then the torque values, at the file's angles.</summary>
+		public double[] Values { get; private set; }
 	}
 }

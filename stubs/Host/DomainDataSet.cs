@@ -1,17 +1,34 @@
 // Stand-in for the host application's domain data set (Syrofen.Domain): a small in-memory store.
 // Managers are made on first use; fields are made by name on first use and keep one value per
 // element ID; element IDs are unique across all managers and above 0. A value keeps the unit it
-// was written in, and a field with a working unit reads it converted into that unit.
+// was written in, and a field with a working unit reads it converted into that unit. The data
+// source is the project file, and the pressure engine "EpaNetEngine" is registered.
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using Syrofen.Calculations.Pressure.Domain;
+using Syrofen.Domain.ModelingObjects.Water;
 using Syrofen.Support.Support;
 using Syrofen.Support.Units;
 
 namespace Syrofen.Domain
 {
 	/// <summary>The in-memory domain data set, with one base scenario that is active.</summary>
-	public class DomainDataSet : IDomainDataSet, IDomainDataSetBulkOperations, IScenarioManager, IFieldManager
+	public class DomainDataSet : IDomainDataSet, IDomainDataSetBulkOperations, IScenarioManager, IFieldManager, IAlternativeManager,
+		IDomainDataSetManager, IDataSourceConnection
 	{
+		/// <summary>The values a new set of calculation options starts with, where the import writes none.</summary>
+		private static readonly Dictionary<string, object> s_CalculationOptionDefaults = new Dictionary<string, object>
+		{
+			{ "CalculationType", EpaNetEngine_CalculationTypeEnum.EXTENDED_PERIOD },
+			{ "EpaNetEngine_Duration", 86400.0 },
+			{ "EpaNetEngine_HydraulicTimeStep", 3600.0 },
+			{ "HammerNumericalEngine_SpecifyInitialConditions", true },
+			{ "HammerNumericalEngine_InitializeHammerRunAtTime", 0.0 },
+			{ "HammerNumericalEngine_GenerateAnimationData", true }
+		};
+
 		private const int PIPE_ELEMENT_TYPE = 69;
 		private const int PIPE_LABELS = 21;
 
@@ -24,13 +41,71 @@ namespace Syrofen.Domain
 		private readonly Dictionary<int, int> m_DomainElementTypes = new Dictionary<int, int>();
 		private readonly Dictionary<int, Scenario> m_Scenarios = new Dictionary<int, Scenario>();
 		private readonly ElementManager m_ProfileManager;
+		private readonly Dictionary<string, object> m_NumericalEngines = new Dictionary<string, object>();
+		private readonly string m_ProjectFileName;
+		private readonly ConnectionType m_ConnectionType;
 
-		public DomainDataSet()
+		/// <summary>A data set whose project file is the given one, or a new name in the temporary folder.</summary>
+		public DomainDataSet(string projectFileName = null, ConnectionType connectionType = ConnectionType.File)
 		{
+			m_ProjectFileName = projectFileName ?? Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			m_ConnectionType = connectionType;
 			m_ProfileManager = new ElementManager(this, 0);
 			Scenario baseScenario = new Scenario(this, NewID());
 			m_Scenarios.Add(baseScenario.Id, baseScenario);
 			ActiveScenarioID = baseScenario.Id;
+			m_NumericalEngines.Add("EpaNetEngine", new EpaNetEngine(this));
+		}
+
+		public int Id
+		{
+			get { return 1; }
+		}
+
+		public IDomainDataSetManager DomainDataSetManager
+		{
+			get { return this; }
+		}
+
+		public IDataSourceConnection DataSource
+		{
+			get { return this; }
+		}
+
+		public object GetConnectionProperty(ConnectionProperty connectionProperty)
+		{
+			return connectionProperty == ConnectionProperty.ConnectionString ? (object)m_ProjectFileName : m_ConnectionType;
+		}
+
+		public object NumericalEngine(string numericalEngineName)
+		{
+			return m_NumericalEngines[numericalEngineName];
+		}
+
+		/// <summary>The IDs of the scenarios.</summary>
+		public ICollection<int> ScenarioIDs
+		{
+			get { return m_Scenarios.Keys; }
+		}
+
+		public IAlternativeManager AlternativeManager(string alternativeName)
+		{
+			return this;
+		}
+
+		public IField AlternativeField(string fieldName, int domainElementTypeID, int alternativeID)
+		{
+			return new Field(Store(fieldName), delegate(int id) { return DomainElementTypeID(id) == domainElementTypeID; });
+		}
+
+		public IField AlternativeField(string fieldName, int alternativeTypeID, int domainElementTypeID, int alternativeID)
+		{
+			return AlternativeField(fieldName, domainElementTypeID, alternativeID);
+		}
+
+		public IDomainDataSetType DomainDataSetType()
+		{
+			return new ResultSchema();
 		}
 
 		#region IDomainDataSet
@@ -106,9 +181,9 @@ namespace Syrofen.Domain
 		public IField ModelingElementField(string fieldName, ModelingElementType modelingElementType, int domainElementTypeID)
 		{
 			if (domainElementTypeID == PIPE_LABELS)
-				return new Field(Store(fieldName), delegate(int id) { return DomainElementTypeOf(id) == PIPE_ELEMENT_TYPE; });
+				return new Field(Store(fieldName), delegate(int id) { return DomainElementTypeID(id) == PIPE_ELEMENT_TYPE; });
 			if (modelingElementType == ModelingElementType.Node)
-				return new Field(Store(fieldName), delegate(int id) { int type = DomainElementTypeOf(id); return type > 0 && type != PIPE_ELEMENT_TYPE; });
+				return new Field(Store(fieldName), delegate(int id) { int type = DomainElementTypeID(id); return type > 0 && type != PIPE_ELEMENT_TYPE; });
 			return new Field(Store(fieldName), delegate(int id) { return true; });
 		}
 
@@ -132,10 +207,16 @@ namespace Syrofen.Domain
 		}
 
 		/// <summary>The domain element type of an element, 0 for anything else.</summary>
-		public int DomainElementTypeOf(int id)
+		public int DomainElementTypeID(int id)
 		{
 			int type;
 			return m_DomainElementTypes.TryGetValue(id, out type) ? type : 0;
+		}
+
+		internal void SetCalculationOptionDefaults(int calculationOptionsID)
+		{
+			foreach (KeyValuePair<string, object> option in s_CalculationOptionDefaults)
+				new Field(Store(option.Key), null).SetValue(calculationOptionsID, option.Value);
 		}
 
 		internal CollectionList CrossElementList(string key)
@@ -179,10 +260,34 @@ namespace Syrofen.Domain
 			get { return m_Elements.Count; }
 		}
 
-		/// <summary>The IDs of the elements, in the order they were added.</summary>
-		public ICollection<int> ElementIDs
+		public HmIDCollection ElementIDs()
 		{
-			get { return m_Elements.Keys; }
+			HmIDCollection ids = new HmIDCollection();
+			foreach (int id in m_Elements.Keys)
+				ids.Add(id);
+			return ids;
+		}
+
+		/// <summary>
+		/// A result field. The host computes the pipe lengths: the user-defined length, or else the
+		/// length of the pipe's drawing.
+		/// </summary>
+		public IField ResultField(string fieldName, string resultRecordTypeName)
+		{
+			FieldStore lengths = new FieldStore();
+			IField isUserDefined = ElementField("Physical_IsUserDefinedLength"), userDefinedLength = ElementField("Physical_UserDefinedLength"), geometry = ElementField("HMIGeometry");
+			foreach (int id in m_Elements.Keys)
+			{
+				double length = 0.0;
+				if (true.Equals(isUserDefined.GetValue(id)))
+					length = (double)userDefinedLength.GetValue(id);
+				else if (geometry.GetValue(id) is GeometryPoint[] points)
+					for (int i = 1; i < points.Length; i++)
+						length += Math.Sqrt(Math.Pow(points[i].X - points[i - 1].X, 2) + Math.Pow(points[i].Y - points[i - 1].Y, 2));
+				lengths.Values[id] = length;
+				lengths.Units[id] = UnitConversionManager.UnitIndex.None;
+			}
+			return new Field(lengths, m_Elements.ContainsKey);
 		}
 
 		public int Add()
@@ -260,8 +365,9 @@ namespace Syrofen.Domain
 	}
 
 	/// <summary>A scenario: its calculation options and alternatives are made on first use.</summary>
-	public class Scenario : IScenario
+	public class Scenario : IScenario, IResultManager
 	{
+		private string m_ResultEngineName;
 		private readonly DomainDataSet m_DataSet;
 		private readonly Dictionary<string, int> m_CalculationOptionsIDs = new Dictionary<string, int>();
 		private readonly Dictionary<string, int> m_AlternativeIDs = new Dictionary<string, int>();
@@ -279,8 +385,24 @@ namespace Syrofen.Domain
 		public int CalculationOptionsID(string numericalEngineName)
 		{
 			if (!m_CalculationOptionsIDs.ContainsKey(numericalEngineName))
-				m_CalculationOptionsIDs.Add(numericalEngineName, ((ElementManager)m_DataSet.CalculationOptionsManager(numericalEngineName)).Add());
+			{
+				int id = ((ElementManager)m_DataSet.CalculationOptionsManager(numericalEngineName)).Add();
+				m_DataSet.SetCalculationOptionDefaults(id);
+				m_CalculationOptionsIDs.Add(numericalEngineName, id);
+			}
 			return m_CalculationOptionsIDs[numericalEngineName];
+		}
+
+		/// <summary>Whether the scenario has results of the given engine.</summary>
+		public IResultManager ResultManager(string numericalEngineName)
+		{
+			m_ResultEngineName = numericalEngineName;
+			return this;
+		}
+
+		public bool HasResults
+		{
+			get { return ((INumericalEngine)m_DataSet.NumericalEngine(m_ResultEngineName)).ResultDataConnection.HasResults(Id); }
 		}
 
 		public int AlternativeID(string alternativeName)
@@ -321,16 +443,16 @@ namespace Syrofen.Domain
 			if (!m_Store.Values.TryGetValue(id, out value))
 				return null;
 			int unitIndex = m_Store.Units[id];
-			if (value is double && unitIndex != UnitConversionManager.UnitIndex.None && WorkingUnitIndex != UnitConversionManager.UnitIndex.None)
+			if (value is double && unitIndex != UnitConversionManager.UnitIndex.None && WorkingUnitIndex != UnitConversionManager.UnitIndex.None && unitIndex != WorkingUnitIndex)
 				return Unit.FromIndex(WorkingUnitIndex).ConvertFrom((double)value, Unit.FromIndex(unitIndex));
 			return value;
 		}
 
 		public IDictionary GetValues()
 		{
-			Hashtable values = new Hashtable();
+			HmIDToObjectHashtable values = new HmIDToObjectHashtable();
 			foreach (int id in m_Store.Values.Keys)
-				if (m_Includes(id))
+				if (m_Includes == null || m_Includes(id))
 					values.Add(id, GetValue(id));
 			return values;
 		}
@@ -402,6 +524,37 @@ namespace Syrofen.Domain
 			if (!m_Columns.ContainsKey(columnName))
 				m_Columns.Add(columnName, new FieldStore());
 			return new Field(m_Columns[columnName], m_RowOwners.ContainsKey);
+		}
+	}
+}
+
+namespace Syrofen.Domain
+{
+	/// <summary>The schema of the result collection fields: their column names.</summary>
+	internal class ResultSchema : IDomainDataSetType, IResultRecordType, IResultFieldType
+	{
+		private static readonly Dictionary<string, string[]> s_Columns = new Dictionary<string, string[]>
+		{
+			{ "MaxHeadValues", new[] { "MaxHeadValues_MaxHead" } },
+			{ "MinHeadValues", new[] { "MinHeadValues_MinHead" } },
+			{ "MaxPressureValues", new[] { "MaxPressureValues_MaxPressure" } },
+			{ "MinPressureValues", new[] { "MinPressureValues_MinPressure" } },
+			{ "MaxVaporValues", new[] { "MaxVaporValues_MaxVaporValue" } },
+			{ "MaxAirVolumeValues", new[] { "MaxAirVolumeValues_MaxAirVolume" } },
+			{ "AirAndVaporPocketValues", new[] { "AirAndVaporPocketValues_PipeID", "AirAndVaporPocketValues_PointCount", "AirAndVaporPocketValues_PercentFromStart",
+				"AirAndVaporPocketValues_MaximumVolume", "AirAndVaporPocketValues_GasVolume", "AirAndVaporPocketValues_NumberOfCollapses", "TypeOfVolume" } }
+		};
+
+		public string[] ColumnNames { get; private set; }
+
+		public IResultRecordType ResultRecordType(string resultRecordTypeName)
+		{
+			return this;
+		}
+
+		public IResultFieldType FieldType(string fieldName)
+		{
+			return new ResultSchema { ColumnNames = s_Columns[fieldName] };
 		}
 	}
 }

@@ -83,6 +83,8 @@ namespace Syrofen.Domain
 	{
 		int Add();
 		int Count { get; }
+		HmIDCollection ElementIDs();
+		IField ResultField(string fieldName, string resultRecordTypeName);
 		IField ModelingElementField(string fieldName);
 		IField DomainElementField(string fieldName, string alternativeName);
 		ICrossElementFieldListManager CrossElementFieldListManager(string collectionFieldName, string alternativeName, int alternativeID, SortContextCollection sortContexts, FilterContextCollection filterContexts);
@@ -113,9 +115,20 @@ namespace Syrofen.Domain
 		IField SelectionSetField(string fieldName);
 	}
 
-	public interface IScenario
+	/// <summary>An element of the model: a scenario, a domain element, a support element.</summary>
+	public interface IModelingElement
 	{
 		int Id { get; }
+	}
+
+	public interface IResultManager
+	{
+		bool HasResults { get; }
+	}
+
+	public interface IScenario : IModelingElement
+	{
+		IResultManager ResultManager(string numericalEngineName);
 		int ActiveTimeStep { get; set; }
 		int CalculationOptionsID(string numericalEngineName);
 		int AlternativeID(string alternativeName);
@@ -131,10 +144,67 @@ namespace Syrofen.Domain
 	public interface IFieldManager
 	{
 		IField ModelingElementField(string fieldName, ModelingElementType modelingElementType, int domainElementTypeID);
+		IField AlternativeField(string fieldName, int alternativeTypeID, int domainElementTypeID, int alternativeID);
+	}
+
+	public interface IAlternativeManager
+	{
+		IField AlternativeField(string fieldName, int domainElementTypeID, int alternativeID);
+	}
+
+	/// <summary>The domain element types the library names.</summary>
+	public enum DomainElementType
+	{
+		HammerPipe = 69,
+		HammerAirValve = 301
+	}
+
+	public enum ConnectionProperty
+	{
+		ConnectionString,
+		ConnectionType
+	}
+
+	public enum ConnectionType
+	{
+		File,
+		SqlServer
+	}
+
+	public interface IDataSourceConnection
+	{
+		object GetConnectionProperty(ConnectionProperty connectionProperty);
+	}
+
+	public interface IDomainDataSetManager
+	{
+		IDataSourceConnection DataSource { get; }
+	}
+
+	/// <summary>The schema of a result collection field: the names of its columns.</summary>
+	public interface IResultFieldType
+	{
+		string[] ColumnNames { get; }
+	}
+
+	public interface IResultRecordType
+	{
+		IResultFieldType FieldType(string fieldName);
+	}
+
+	public interface IDomainDataSetType
+	{
+		IResultRecordType ResultRecordType(string resultRecordTypeName);
 	}
 
 	public interface IDomainDataSet
 	{
+		int Id { get; }
+		IDomainDataSetManager DomainDataSetManager { get; }
+		object NumericalEngine(string numericalEngineName);
+		int DomainElementTypeID(int elementID);
+		IAlternativeManager AlternativeManager(string alternativeName);
+		IDomainDataSetType DomainDataSetType();
 		IScenarioManager ScenarioManager { get; }
 		IFieldManager FieldManager { get; }
 		ISupportElementManager ProfileManager { get; }
@@ -146,5 +216,41 @@ namespace Syrofen.Domain
 	{
 		void EnterBulkOperationState(BulkOperationType bulkOperationType);
 		void ExitBulkOperationState();
+	}
+}
+
+namespace Syrofen.Domain
+{
+	public interface INumericalEngine
+	{
+		IResultDataConnection ResultDataConnection { get; }
+		void Run(ModelingElementCollection scenarios);
+	}
+
+	public interface IResultDataConnection
+	{
+		IDomainDataSet DomainDataSet { get; }
+		bool HasResults(int scenarioID);
+		double[] TimeStepsInSeconds(int scenarioID);
+	}
+
+	public interface IResultRecordDataBroker
+	{
+		object GetValue(int elementID, int scenarioID, string fieldTypeName, int timeStep);
+		IDictionary GetValuesForElementIDs(HmIDCollection elementIDs, int scenarioID, string fieldTypeName, int timeStep);
+	}
+
+	/// <summary>A list of modeling elements, such as the scenarios to calculate.</summary>
+	public class ModelingElementCollection : CollectionBase
+	{
+		public IModelingElement this[int index]
+		{
+			get { return (IModelingElement)List[index]; }
+		}
+
+		public void Add(object modelingElement)
+		{
+			List.Add((IModelingElement)modelingElement);
+		}
 	}
 }

@@ -28,6 +28,13 @@ namespace Syrofen.Domain.ModelingObjects.Water
 	{
 		EnterDischargeCoefficient
 	}
+
+	public enum EpaNetEngine_CalculationTypeEnum
+	{
+		STEADY_STATE,
+		EXTENDED_PERIOD,
+		STATIC_TIMESERIES_SNAPSHOT
+	}
 }
 
 namespace Syrofen.Domain.LibraryObjects

@@ -66,6 +66,14 @@ namespace Syrofen.Support.User
 		void Done();
 	}
 
+	/// <summary>Shows the status of a long task to the user; here, nothing is shown.</summary>
+	public class StatusManager
+	{
+		public StatusManager(string title, string message, IProgressIndicator progressIndicator)
+		{
+		}
+	}
+
 	/// <summary>A progress indicator that shows nothing.</summary>
 	public class NullProgressIndicator : IProgressIndicator
 	{
@@ -141,6 +149,73 @@ namespace Syrofen.Support.Support
 		}
 	}
 
+	/// <summary>A map from element ID to a value.</summary>
+	public interface IHmIDToObjectDictionary
+	{
+		bool Contains(int id);
+		object this[int id] { get; }
+	}
+
+	public class HmIDToObjectHashtable : Hashtable, IHmIDToObjectDictionary
+	{
+		public HmIDToObjectHashtable()
+		{
+		}
+
+		public HmIDToObjectHashtable(int capacity) : base(capacity)
+		{
+		}
+
+		bool IHmIDToObjectDictionary.Contains(int id)
+		{
+			return Contains(id);
+		}
+
+		object IHmIDToObjectDictionary.this[int id]
+		{
+			get { return this[id]; }
+		}
+	}
+
+	/// <summary>A map from element ID to a real value.</summary>
+	public interface IHmIDToDoubleDictionary : IDictionary
+	{
+		double this[int id] { get; set; }
+	}
+
+	public class HmIDToDoubleHashtable : Hashtable, IHmIDToDoubleDictionary
+	{
+		public HmIDToDoubleHashtable()
+		{
+		}
+
+		public HmIDToDoubleHashtable(int capacity) : base(capacity)
+		{
+		}
+
+		double IHmIDToDoubleDictionary.this[int id]
+		{
+			get { return (double)this[id]; }
+			set { this[id] = value; }
+		}
+	}
+
+	/// <summary>Measures elapsed time; Start restarts it from zero.</summary>
+	public class HmCodeTimer
+	{
+		private readonly System.Diagnostics.Stopwatch m_Stopwatch = new System.Diagnostics.Stopwatch();
+
+		public void Start()
+		{
+			m_Stopwatch.Restart();
+		}
+
+		public long ElapsedMilliseconds
+		{
+			get { return m_Stopwatch.ElapsedMilliseconds; }
+		}
+	}
+
 	/// <summary>Hydraulic conversions between friction formulations (US customary units).</summary>
 	public static class SupportUtilities
 	{
@@ -194,6 +269,44 @@ namespace Syrofen.Support.Library
 		}
 	}
 
+	/// <summary>Whether the program runs under the host's own test units; it never does here.</summary>
+	public static class TestUnitPermission
+	{
+		public static bool IsTestUnitRunning()
+		{
+			return false;
+		}
+	}
+
+	public static class ProcessLibrary
+	{
+		public static void WaitForExit(System.Diagnostics.Process process)
+		{
+			process.WaitForExit();
+		}
+	}
+
+	public static class FileLibrary
+	{
+		/// <summary>Makes a file writable; a missing file is left alone.</summary>
+		public static void SetReadWriteSafely(string filename)
+		{
+			if (System.IO.File.Exists(filename))
+				System.IO.File.SetAttributes(filename, System.IO.File.GetAttributes(filename) & ~System.IO.FileAttributes.ReadOnly);
+		}
+	}
+
+	public static class ArrayLibrary
+	{
+		public static string[] Combine(string[] first, string[] second)
+		{
+			string[] combined = new string[first.Length + second.Length];
+			first.CopyTo(combined, 0);
+			second.CopyTo(combined, first.Length);
+			return combined;
+		}
+	}
+
 	/// <summary>Facts about the running application.</summary>
 	public static class ApplicationLibrary
 	{
@@ -221,6 +334,38 @@ namespace Syrofen.Support.NumericalMethods.Interpolation
 				i++;
 			slope = (yValues[i] - yValues[i - 1]) / (xValues[i] - xValues[i - 1]);
 			value = yValues[i - 1] + slope * (x - xValues[i - 1]);
+		}
+	}
+}
+
+namespace Syrofen.Support.Win32Api
+{
+	/// <summary>The Windows profile (ini file) functions, read from the file itself.</summary>
+	public static class Kernel32Dll
+	{
+		/// <summary>
+		/// The integer value of the key in the section of the ini file, or the default when the file,
+		/// the section or the key is missing or the value is not an integer.
+		/// </summary>
+		public static uint GetPrivateProfileInt(string section, string key, int defaultValue, string iniFile)
+		{
+			if (!System.IO.File.Exists(iniFile))
+				return (uint)defaultValue;
+			string currentSection = null;
+			foreach (string rawLine in System.IO.File.ReadAllLines(iniFile))
+			{
+				string line = rawLine.Trim();
+				if (line.StartsWith("[") && line.EndsWith("]"))
+					currentSection = line.Substring(1, line.Length - 2).Trim();
+				else if (string.Equals(currentSection, section, StringComparison.OrdinalIgnoreCase) && line.Contains("="))
+				{
+					string[] pair = line.Split(new char[] { '=' }, 2);
+					int value;
+					if (string.Equals(pair[0].Trim(), key, StringComparison.OrdinalIgnoreCase))
+						return int.TryParse(pair[1].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? (uint)value : (uint)defaultValue;
+				}
+			}
+			return (uint)defaultValue;
 		}
 	}
 }

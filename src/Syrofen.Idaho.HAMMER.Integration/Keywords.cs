@@ -1,4 +1,4 @@
-namespace Syrofen.Calculations.Hammer.Support
+namespace Syrofen.Idaho.HAMMER.Integration
 {
 	/// <summary>
 	/// The parameter codes of a node's parameter block in a HAMMER model file, and the values of

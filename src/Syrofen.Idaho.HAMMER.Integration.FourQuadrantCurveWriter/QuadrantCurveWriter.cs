@@ -1,0 +1,58 @@
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using Syrofen.Support.User;
+
+namespace Syrofen.Idaho.HAMMER.Integration.FourQuadrantCurveWriter
+{
+	/// <summary>
+	/// Writes the engine's four-quadrant curve library (FORAUX.LIB). It is text: a line with the
+	/// number of pump curves and of turbine curves, then one line a curve: PUMP or TURBINE, the
+	/// specific speed in US units and the curve's 16 values (8 head values, then 8 torque values).
+	/// A curve without 16 values is left out, with a warning.
+	/// </summary>
+	public class QuadrantCurveWriter
+	{
+		public const int CURVE_VALUE_COUNT = 16;
+
+		private ArrayList m_UserNotificationList = new ArrayList();
+
+		public ICollection UserNotificationList
+		{
+			get { return m_UserNotificationList; }
+		}
+
+		public void Generate4QuadrantCurveFile(string filename, ArrayList pumpCurves, ArrayList turbineCurves)
+		{
+			ArrayList lines = new ArrayList();
+			int pumpCount = AddCurves(lines, "PUMP", pumpCurves);
+			int turbineCount = AddCurves(lines, "TURBINE", turbineCurves);
+			lines.Insert(0, pumpCount.ToString(CultureInfo.InvariantCulture) + " " + turbineCount.ToString(CultureInfo.InvariantCulture));
+			File.WriteAllLines(filename, (string[])lines.ToArray(typeof(string)));
+		}
+
+		/// <returns>The number of curves written.</returns>
+		private int AddCurves(ArrayList lines, string kind, ArrayList curves)
+		{
+			int count = 0;
+			foreach (object curve in curves)
+			{
+				int specificSpeed = curve is QuadrantPumpCurveData ? ((QuadrantPumpCurveData)curve).SpecificSpeedUS : ((QuadrantTurbineCurveData)curve).SpecificSpeedUS;
+				double[] values = curve is QuadrantPumpCurveData ? ((QuadrantPumpCurveData)curve).Values : ((QuadrantTurbineCurveData)curve).Values;
+				if (values.Length != CURVE_VALUE_COUNT)
+				{
+					StandardUserNotification notification = new StandardUserNotification(-1, NotificationLevel.Warning, "hqcw.IncompleteQuadrantCurve", "FourQuadrantCurveWriter", -1, string.Empty, -1);
+					notification.Parameters = new object[] { kind, specificSpeed };
+					m_UserNotificationList.Add(notification);
+					continue;
+				}
+				string line = kind + " " + specificSpeed.ToString(CultureInfo.InvariantCulture);
+				foreach (double value in values)
+					line += " " + value.ToString(CultureInfo.InvariantCulture);
+				lines.Add(line);
+				count++;
+			}
+			return count;
+		}
+	}
+}
