@@ -8,6 +8,7 @@ using Syrofen.Domain;
 using Syrofen.Framework.Manager;
 using Syrofen.Idaho.HAMMER.Integration;
 using Syrofen.LicensingFacade;
+using Syrofen.Support.Support;
 using Syrofen.Support.Units;
 using Syrofen.Support.User;
 
@@ -78,6 +79,16 @@ namespace Syrofen.Calculations.Hammer.Example
 				Console.WriteLine("Transient run notifications: {0}", runNotifications.Length);
 				foreach (IUserNotification notification in runNotifications)
 					Console.WriteLine("  {0}", notification);
+
+				HammerResultDataConnection results = (HammerResultDataConnection)engine.ResultDataConnection;
+				if (!results.HasResults(scenarioID))
+				{
+					Console.WriteLine("The scenario has no transient results.");
+					return 0;
+				}
+				results.Open(scenarioID);
+				ShowResults(dataSet, results, scenarioID, 69, "HammerPipeResults", "HammerPipeResults_MaximumHead", "HammerPipeResults_MinimumHead");
+				ShowResults(dataSet, results, scenarioID, 55, "HammerNodeResults", "HammerNodeResults_MaximumTransientHead", "HammerNodeResults_MinimumTransientHead");
 				return 0;
 			}
 			catch (Exception e)
@@ -85,6 +96,15 @@ namespace Syrofen.Calculations.Hammer.Example
 				Console.Error.WriteLine("error: {0}", e.Message);
 				return 1;
 			}
+		}
+
+		private static void ShowResults(DomainDataSet dataSet, HammerResultDataConnection results, int scenarioID, int elementTypeID, string recordTypeName, string maximumField, string minimumField)
+		{
+			IResultRecordDataBroker broker = results.ResultRecordDataBroker(recordTypeName);
+			IField labels = dataSet.DomainElementManager(elementTypeID).ModelingElementField("Label");
+			foreach (DictionaryEntry element in labels.GetValues())
+				Console.WriteLine("  {0,-8} maximum head {1,10:F2}  minimum head {2,10:F2}", element.Value,
+					broker.GetValue((int)element.Key, scenarioID, maximumField, 0), broker.GetValue((int)element.Key, scenarioID, minimumField, 0));
 		}
 
 		private static string[] Labels(IDomainElementManager manager)
