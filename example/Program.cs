@@ -17,7 +17,8 @@ namespace Syrofen.Calculations.Hammer.Example
 	/// <summary>
 	/// Does the host application's part: makes a domain data set, imports the model file named on
 	/// the command line into it and shows what the import made, then has the transient engine
-	/// estimate the time step and run the scenario, and shows what came back.
+	/// estimate the time step and run the scenario, and shows what came back: the notifications,
+	/// and the results, in the result viewer too, when there are any.
 	/// </summary>
 	public static class Program
 	{
@@ -56,7 +57,8 @@ namespace Syrofen.Calculations.Hammer.Example
 
 				int scenarioID = dataSet.ScenarioManager.ActiveScenarioID;
 				HammerNumericalEngine engine = new HammerNumericalEngine(dataSet, "HammerNumericalEngine");
-				engine.SetUnitReference(new NumericPresentationManager(unitSystem));
+				NumericPresentationManager units = new NumericPresentationManager(unitSystem);
+				engine.SetUnitReference(units);
 				TimestepInfo timestep = engine.RunTimestepCalculator(scenarioID, new NullProgressIndicator());
 				Console.WriteLine("Estimated time step: {0} s, with {1} of {2} pipes included", timestep.Timestep, timestep.IncludedPipeCount, dataSet.DomainElementManager(69).Count);
 
@@ -89,6 +91,7 @@ namespace Syrofen.Calculations.Hammer.Example
 				results.Open(scenarioID);
 				ShowResults(dataSet, results, scenarioID, 69, "HammerPipeResults", "HammerPipeResults_MaximumHead", "HammerPipeResults_MinimumHead");
 				ShowResults(dataSet, results, scenarioID, 55, "HammerNodeResults", "HammerNodeResults_MaximumTransientHead", "HammerNodeResults_MinimumTransientHead");
+				results.OpenJavaViewer(scenarioID, Path.GetFileNameWithoutExtension(modelFile), units).WaitForExit();
 				return 0;
 			}
 			catch (Exception e)
