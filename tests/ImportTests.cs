@@ -5,6 +5,7 @@ using System.Linq;
 using Syrofen.Calculations.Hammer.Domain.Import;
 using Syrofen.Domain;
 using Syrofen.Domain.ModelingObjects.Water;
+using Syrofen.Idaho.HAMMER.Integration;
 using Syrofen.Support.Units;
 using Xunit;
 
@@ -139,6 +140,25 @@ namespace Syrofen.Calculations.Hammer.Tests
 
 			Assert.Equal(1, dataSet.DomainElementManager(domainElementType).Count);
 			Assert.Equal(nodeType == 7 || nodeType == 30 || nodeType == 22, notifications.Count == 1);
+		}
+
+		/// <summary>An SI model's specific speeds are kept as the US speeds of the same four-quadrant curves.</summary>
+		[Theory]
+		[InlineData(1, 4850, 60)]
+		[InlineData(0, 94, 267)]
+		public void SpecificSpeedsOfAnSIModelBecomeUSSpeeds(int unitSystem, int pumpSpeed, int turbineSpeed)
+		{
+			ModelFileWriter file = new ModelFileWriter();
+			file.Begin(1).End();
+			file.Begin(6).Int(2, unitSystem).End();
+			file.Begin(2).Node(25, 1, "PMP-1", 0, 0, 10f, p => p.Int(Keywords.PSTD_SEPCIFIC_SPEED, 94))
+				.Node(27, 2, "T-1", 10, 0, 10f, p => p.Int(Keywords.TBN_SPECIFIC_SPEED, 267)).End();
+			ArrayList notifications;
+			DomainDataSet dataSet = Import(Save(file), out notifications);
+
+			int pumpDefinition = (int)dataSet.DomainElementManager(68).DomainElementField("Physical_PumpDefinitionID", "Physical").GetValue(ID(dataSet, "PMP-1"));
+			Assert.Equal(pumpSpeed, dataSet.SupportElementManager(51).SupportElementField("IdahoPumpDefinition_SpecificSpeed").GetValue(pumpDefinition));
+			Assert.Equal(turbineSpeed, dataSet.DomainElementManager(300).DomainElementField("Hammer_SpecificSpeed", "Hammer").GetValue(ID(dataSet, "T-1")));
 		}
 
 		[Fact]

@@ -41,10 +41,10 @@ namespace Syrofen.Idaho.HAMMER.Integration.FourQuadrantCurveWriter
 		}
 	}
 
-	/// <summary>The four-quadrant curve of a pump of one specific speed.</summary>
-	public class QuadrantPumpCurveData
+	/// <summary>A four-quadrant curve of one specific speed.</summary>
+	public abstract class QuadrantCurveData
 	{
-		public QuadrantPumpCurveData(int specificSpeedUS, int specificSpeedSI, double[] values)
+		protected QuadrantCurveData(int specificSpeedUS, int specificSpeedSI, double[] values)
 		{
 			SpecificSpeedUS = specificSpeedUS;
 			SpecificSpeedSI = specificSpeedSI;
@@ -58,20 +58,19 @@ namespace Syrofen.Idaho.HAMMER.Integration.FourQuadrantCurveWriter
 		public double[] Values { get; private set; }
 	}
 
-	/// <summary>The four-quadrant curve of a turbine of one specific speed.</summary>
-	public class QuadrantTurbineCurveData
+	/// <summary>The four-quadrant curve of a pump of one specific speed.</summary>
+	public class QuadrantPumpCurveData : QuadrantCurveData
 	{
-		public QuadrantTurbineCurveData(int specificSpeedUS, int specificSpeedSI, double[] values)
+		public QuadrantPumpCurveData(int specificSpeedUS, int specificSpeedSI, double[] values) : base(specificSpeedUS, specificSpeedSI, values)
 		{
-			SpecificSpeedUS = specificSpeedUS;
-			SpecificSpeedSI = specificSpeedSI;
-			Values = values;
 		}
+	}
 
-		public int SpecificSpeedUS { get; private set; }
-		public int SpecificSpeedSI { get; private set; }
-
-		/// <summary>The head values, then the torque values, at the file's angles.</summary>
-		public double[] Values { get; private set; }
+	/// <summary>The four-quadrant curve of a turbine of one specific speed.</summary>
+	public class QuadrantTurbineCurveData : QuadrantCurveData
+	{
+		public QuadrantTurbineCurveData(int specificSpeedUS, int specificSpeedSI, double[] values) : base(specificSpeedUS, specificSpeedSI, values)
+		{
+		}
 	}
 }

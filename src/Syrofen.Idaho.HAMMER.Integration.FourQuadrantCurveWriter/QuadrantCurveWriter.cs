@@ -35,19 +35,17 @@ namespace Syrofen.Idaho.HAMMER.Integration.FourQuadrantCurveWriter
 		private int AddCurves(ArrayList lines, string kind, ArrayList curves)
 		{
 			int count = 0;
-			foreach (object curve in curves)
+			foreach (QuadrantCurveData curve in curves)
 			{
-				int specificSpeed = curve is QuadrantPumpCurveData ? ((QuadrantPumpCurveData)curve).SpecificSpeedUS : ((QuadrantTurbineCurveData)curve).SpecificSpeedUS;
-				double[] values = curve is QuadrantPumpCurveData ? ((QuadrantPumpCurveData)curve).Values : ((QuadrantTurbineCurveData)curve).Values;
-				if (values.Length != CURVE_VALUE_COUNT)
+				if (curve.Values.Length != CURVE_VALUE_COUNT)
 				{
 					StandardUserNotification notification = new StandardUserNotification(-1, NotificationLevel.Warning, "hqcw.IncompleteQuadrantCurve", "FourQuadrantCurveWriter", -1, string.Empty, -1);
-					notification.Parameters = new object[] { kind, specificSpeed };
+					notification.Parameters = new object[] { kind, curve.SpecificSpeedUS };
 					m_UserNotificationList.Add(notification);
 					continue;
 				}
-				string line = kind + " " + specificSpeed.ToString(CultureInfo.InvariantCulture);
-				foreach (double value in values)
+				string line = kind + " " + curve.SpecificSpeedUS.ToString(CultureInfo.InvariantCulture);
+				foreach (double value in curve.Values)
 					line += " " + value.ToString(CultureInfo.InvariantCulture);
 				lines.Add(line);
 				count++;
