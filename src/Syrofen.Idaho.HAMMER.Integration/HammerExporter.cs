@@ -43,7 +43,7 @@ namespace Syrofen.Idaho.HAMMER.Integration
 	/// [NODES]      Index DomainElementType Elevation
 	/// [PIPES]      Index FromNode ToNode Length Diameter WaveSpeed Flow StartHead StopHead CheckValve(0|1)
 	/// [PUMPS]      Path Node FullSpeed Head
-	/// [TURBINES]   Node Head Speed MaximumGateOpening MinimumGateOpening (%)
+	/// [TURBINES]   Node Head Speed MaximumGateOpening MinimumGateOpening (as the gate opening pattern holds them)
 	/// [TANKS]      Node GasVolume GasLawExponent
 	/// </code>
 	/// Lines starting with ';' are comments.
@@ -253,7 +253,8 @@ namespace Syrofen.Idaho.HAMMER.Integration
 		{
 			int type = m_DataSet.DomainElementTypeID(nodeID);
 			IDomainElementManager manager = m_DataSet.DomainElementManager(type);
-			double elevation = Value(manager.DomainElementField(type == RESERVOIR_ELEMENT_TYPE ? "Hammer_InvertElevation" : "Physical_NodeElevation", "Physical"), nodeID, m_LengthUnit);
+			IField elevationField = type == RESERVOIR_ELEMENT_TYPE ? manager.DomainElementField("Hammer_InvertElevation", "Hammer") : manager.DomainElementField("Physical_NodeElevation", "Physical");
+			double elevation = Value(elevationField, nodeID, m_LengthUnit);
 			AppendLine(nodes, index, type, elevation);
 
 			if (type == PUMP_ELEMENT_TYPE)
@@ -290,7 +291,8 @@ namespace Syrofen.Idaho.HAMMER.Integration
 
 		private bool IsNode(object elementID)
 		{
-			return elementID != null && m_DataSet.DomainElementTypeID((int)elementID) > 0 && m_DataSet.DomainElementTypeID((int)elementID) != PIPE_ELEMENT_TYPE;
+			int type = elementID == null ? 0 : m_DataSet.DomainElementTypeID((int)elementID);
+			return type > 0 && type != PIPE_ELEMENT_TYPE;
 		}
 
 		/// <summary>The node's engine index; a node gets the next index when first met.</summary>

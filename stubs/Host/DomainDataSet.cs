@@ -57,6 +57,8 @@ namespace Syrofen.Domain
 			m_NumericalEngines.Add("EpaNetEngine", new EpaNetEngine(this));
 		}
 
+		#region IDomainDataSet
+
 		public int Id
 		{
 			get { return 1; }
@@ -107,8 +109,6 @@ namespace Syrofen.Domain
 		{
 			return new ResultSchema();
 		}
-
-		#region IDomainDataSet
 
 		public IScenarioManager ScenarioManager
 		{
