@@ -65,6 +65,7 @@ namespace Syrofen.Stubs.Engine
 				double area = Math.PI * Math.Pow(pipe[4] * diameterScale, 2) / 4;
 				double velocity = flow / area, surge = waveSpeed * Math.Abs(velocity) / g;
 				double reaches = Math.Max(1, Math.Round(length / (waveSpeed * timeStep)));
+				double waveSpeedAdjustment = (length / (reaches * timeStep) - waveSpeed) / waveSpeed * 100;
 				if (flow == 0)
 					messages.Add("W2258,'2" + index + "',0");
 
@@ -82,7 +83,7 @@ namespace Syrofen.Stubs.Engine
 				}
 				double[] start = points[0], stop = points[points.Count - 1];
 				results.AppendLine(Record("PIPE", index, points.Max(p => p[1]), points.Min(p => p[2]), Math.Abs(flow), -Math.Abs(flow), points.Max(p => p[3]), points.Min(p => p[4]),
-					Math.Abs(velocity), -Math.Abs(velocity), (length / (reaches * timeStep) - waveSpeed) / waveSpeed * 100, (reaches * waveSpeed * timeStep - length) / length * 100, Math.Abs(velocity),
+					Math.Abs(velocity), -Math.Abs(velocity), waveSpeedAdjustment, (reaches * waveSpeed * timeStep - length) / length * 100, Math.Abs(velocity),
 					start[3], stop[3], start[4], stop[4], start[1], stop[1], start[2], stop[2],
 					(start[1] - start[10]) / (startHead - start[10]), (stop[1] - stop[10]) / (stopHead - stop[10]), startHead, stopHead));
 				foreach (double[] point in points)
@@ -90,7 +91,7 @@ namespace Syrofen.Stubs.Engine
 				nodeEnds[from].Add(new[] { start[1], start[2], surge, start[5], startHead });
 				nodeEnds[to].Add(new[] { stop[1], stop[2], surge, stop[5], stopHead });
 
-				log.AppendLine(string.Format(CultureInfo.InvariantCulture, " {0,-14}{1,8}{2,12:F2}", "'2" + index + "'", reaches, (length / (reaches * timeStep) - waveSpeed) / waveSpeed * 100));
+				log.AppendLine(string.Format(CultureInfo.InvariantCulture, " {0,-14}{1,8}{2,12:F2}", "'2" + index + "'", reaches, waveSpeedAdjustment));
 				if (pipe[9] != 0)
 					log.AppendLine(string.Format(CultureInfo.InvariantCulture, " Check valve {0,-14} closes at time step {1}", "'1" + index + "CV'", 2 * reaches));
 				report.AppendLine(string.Format(CultureInfo.InvariantCulture, " {0,-14}{1,14:F2}{2,14:F2}", "'" + index + ":" + from + "'", start[1], start[2]));
