@@ -95,6 +95,33 @@ namespace Syrofen.Calculations.Hammer.Tests
 				? dataSet.ScenarioManager.CalculationOptionsManager("EpaNetEngine").CalculationOptionsField("FrictionMethod").GetValue(epaNetOptions) : null);
 		}
 
+		/// <summary>Two pumps on one relative curve table each get the table scaled by their own nominal flow and head.</summary>
+		[Fact]
+		public void PumpsSharingACurveTableEachGetTheirOwnCurve()
+		{
+			ModelFileWriter file = new ModelFileWriter();
+			file.Begin(1).Float(21, 3500f).End();
+			file.Begin(4).Table(1, 0f, 1.3f, 1f, 1f, 1.4f, 0.55f).End();
+			file.Begin(2)
+				.Node(SampleModel.PUMP_WITH_CURVE, 1, "PMP-A", 0, 0, 10f, p => p.Float(Keywords.NOMINAL_FLOW, 2f).Float(Keywords.NOMINAL_HEAD, 100f).Int(Keywords.PUMP_CURVE_ID, 1))
+				.Node(SampleModel.PUMP_WITH_CURVE, 2, "PMP-B", 10, 0, 10f, p => p.Float(Keywords.NOMINAL_FLOW, 3f).Float(Keywords.NOMINAL_HEAD, 150f).Int(Keywords.PUMP_CURVE_ID, 1))
+				.End();
+			ArrayList notifications;
+			DomainDataSet dataSet = Import(Save(file), out notifications);
+
+			Assert.Equal(new[] { 0.0, 2.0, 2.8, 55.0, 100.0, 130.0 }, PumpCurve(dataSet, "PMP-A"));
+			Assert.Equal(new[] { 0.0, 3.0, 4.2, 82.5, 150.0, 195.0 }, PumpCurve(dataSet, "PMP-B"));
+		}
+
+		/// <summary>The pump's curve: its discharges, then its heads, each in ascending order.</summary>
+		private static double[] PumpCurve(DomainDataSet dataSet, string pump)
+		{
+			int pumpDefinition = (int)dataSet.DomainElementManager(68).DomainElementField("Physical_PumpDefinitionID", "Physical").GetValue(ID(dataSet, pump));
+			CollectionList curve = (CollectionList)dataSet.SupportElementManager(51).SupportElementField("PumpCurve").GetValue(pumpDefinition);
+			return new[] { "PumpCurve_Discharge", "PumpCurve_Head" }.SelectMany(field => curve.Field(field).GetValues().Values.Cast<double>().OrderBy(x => x))
+				.Select(x => Math.Round(x, 4)).ToArray();
+		}
+
 		/// <summary>Every node type lands in the domain element type its builder method makes.</summary>
 		[Theory]
 		[InlineData(1, 55)]

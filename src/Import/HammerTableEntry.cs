@@ -5,7 +5,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import
 	/// <summary>
 	/// Table entry for a Hammer Table element from a Hammer data file.
 	/// </summary>
-	public class HammerTableEntry
+	public struct HammerTableEntry
 	{
 		#region Fields (2) 
 
