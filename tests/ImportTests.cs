@@ -59,10 +59,7 @@ namespace Syrofen.Calculations.Hammer.Tests
 			Assert.Equal(457.2, diameter.GetDoubleValue(p2), 6);
 			Assert.Equal(1000.0, pipes.DomainElementField("Physical_UserDefinedLength", "Physical").GetValue(p2));
 
-			int pumpDefinition = (int)dataSet.DomainElementManager(68).DomainElementField("Physical_PumpDefinitionID", "Physical").GetValue(ID(dataSet, "PMP-1"));
-			CollectionList curve = (CollectionList)dataSet.SupportElementManager(51).SupportElementField("PumpCurve").GetValue(pumpDefinition);
-			Assert.Equal(new[] { 0.0, 2.0, 2.8 }, curve.Field("PumpCurve_Discharge").GetValues().Values.Cast<double>().OrderBy(x => x).Select(x => Math.Round(x, 4)));
-			Assert.Equal(new[] { 66.0, 120.0, 156.0 }, curve.Field("PumpCurve_Head").GetValues().Values.Cast<double>().OrderBy(x => x).Select(x => Math.Round(x, 4)));
+			Assert.Equal(new[] { 0.0, 2.0, 2.8, 66.0, 120.0, 156.0 }, PumpCurve(dataSet, "PMP-1"));
 
 			IScenario scenario = (IScenario)dataSet.ScenarioManager.Element(dataSet.ScenarioManager.ActiveScenarioID);
 			int options = scenario.CalculationOptionsID("HammerNumericalEngine");
