@@ -330,14 +330,16 @@ namespace Syrofen.Calculations.Hammer.Domain
       if (waitForProcessToEnd)
       {
         ProcessLibrary.WaitForExit(localProcess);
+        int exitCode = localProcess.ExitCode;
+        localProcess.Dispose();
 
-        if (localProcess.ExitCode != 0)
+        if (exitCode != 0)
         {
           TraceLibrary.WriteLine(HmTraceLevel.Warning, typeof(HammerEngineWrapper), "RunEXE",
             string.Format("Error returned from process: {0} {1} from {2}", exeFilename, commandLine, workingDirectory));
         }
 
-        return localProcess.ExitCode == 0;
+        return exitCode == 0;
       }
 
       process = localProcess;

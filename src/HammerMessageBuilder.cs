@@ -620,9 +620,9 @@ namespace Syrofen.Calculations.Hammer.Domain
 
         private string GetDomainElementLabel(int elementID)
         {
-			// Labels come from the Water element type, while GetSupportElementLabel reads the
-			// Hammer type; the two must not be swapped.
-			IField field = DomainDataSet.FieldManager.ModelingElementField("Label", ModelingElementType.Water, 0);
+			// Labels come from the Hammer element type, while GetSupportElementLabel reads the
+			// Water type; the two must not be swapped.
+			IField field = DomainDataSet.FieldManager.ModelingElementField("Label", ModelingElementType.Hammer, 0);
             try
             {
                 return (string)field.GetValue(elementID);
@@ -641,7 +641,7 @@ namespace Syrofen.Calculations.Hammer.Domain
         /// </summary>
         private string GetSupportElementLabel(int elementID)
         {
-			IField field = DomainDataSet.FieldManager.ModelingElementField("Label", ModelingElementType.Hammer, 0);
+			IField field = DomainDataSet.FieldManager.ModelingElementField("Label", ModelingElementType.Water, 0);
             try
             {
                 return (string)field.GetValue(elementID);

@@ -129,11 +129,14 @@ namespace Syrofen.Calculations.Hammer.Domain
         public TimestepInfo RunTimestepCalculator(int scenarioID, IProgressIndicator loaderProgressIndicator)
         {
             INumericalEngineInput engineInput = NewEngineInput();
-            // The unit manager comes from SetUnitReference, and the two false flags turn off the
-            // Java result-file creator and validate-only mode.
-            HammerEngineWrapper hammerEngineWrapper = new HammerEngineWrapper(DomainDataSet, string.Empty, m_HammerUnitManager, false, false);
+            using ((IDisposable)engineInput)
+            {
+                // The unit manager comes from SetUnitReference, and the two false flags turn off
+                // the Java result-file creator and validate-only mode.
+                HammerEngineWrapper hammerEngineWrapper = new HammerEngineWrapper(DomainDataSet, string.Empty, m_HammerUnitManager, false, false);
 
-            return hammerEngineWrapper.RunTimestepCalculator(engineInput, scenarioID, loaderProgressIndicator);
+                return hammerEngineWrapper.RunTimestepCalculator(engineInput, scenarioID, loaderProgressIndicator);
+            }
         }
 
         /// <summary>

@@ -18,12 +18,15 @@ namespace Syrofen.Calculations.Hammer.Domain
         /// Index 0 holds the start node value and index 1 the stop node value of the cached pipe.
         /// </summary>
         private double[] m_EndPointCache = new double[2];
+        private HammerBinaryResultFileReader m_EndPointCachedReader;
         private int m_EndPointCachedElementID;
         private ResultType m_EndPointCachedResultType;
         private bool m_IsEndPointDataCached;
         private double[][] m_PointDistancesCache;
+        private HammerBinaryResultFileReader m_PointDistancesCachedReader;
         private HmCodeTimer m_PointDistanceCacheExpirationTimer = new HmCodeTimer();
         private double[][] m_PointValuesAlongPipe;
+        private HammerBinaryResultFileReader m_PointValuesCachedReader;
         private HmCodeTimer m_PointValueCacheExpirationTimer = new HmCodeTimer();
         /// <summary>
         /// -1 means nothing has been cached yet. It is compared against the ResultType cast to int.
@@ -263,10 +266,10 @@ namespace Syrofen.Calculations.Hammer.Domain
                     return GetPointValuesAlongPipe(reader, elementID, ResultType.MinimumPressure);
                 case "MaxVaporValues":
                     var pointTypes = GetPointValuesAlongPipe(reader, elementID, ResultType.Point_HmAirPocketType);
-                    var vapor = GetPointValuesAlongPipe(reader, elementID, ResultType.Point_HmAirPocketVal);
+                    var vapor = (double[])GetPointValuesAlongPipe(reader, elementID, ResultType.Point_HmAirPocketVal).Clone();
                     
-                    // Only the points typed UnsteadyAir are zeroed; the pocket type and value
-                    // arrays must have the same length.
+                    // Only the points typed UnsteadyAir are zeroed, in a copy so that the cached
+                    // table stays whole; the pocket type and value arrays must have the same length.
                     for (int i = 0; i < vapor.Length; i++)
                     {
                         // If this is an air pocket, set value to zero
@@ -279,7 +282,7 @@ namespace Syrofen.Calculations.Hammer.Domain
                     return vapor;
                 case "MaxAirVolumeValues":
                     var pointTypesAir = GetPointValuesAlongPipe(reader, elementID, ResultType.Point_HmAirPocketType);
-                    var air = GetPointValuesAlongPipe(reader, elementID, ResultType.Point_HmAirPocketVal);
+                    var air = (double[])GetPointValuesAlongPipe(reader, elementID, ResultType.Point_HmAirPocketVal).Clone();
 
                     // Only the points typed Vapor are zeroed, which mirrors the vapor case above.
                     for (int i = 0; i < air.Length; i++)
@@ -635,14 +638,15 @@ namespace Syrofen.Calculations.Hammer.Domain
         }
 
         /// <summary>
-        /// Same timed cache scheme as the point values, but keyed only by time, because the
-        /// positions down a pipe do not depend on a result type.
+        /// Same timed cache scheme as the point values, but keyed only by the scenario's reader and
+        /// time, because the positions down a pipe do not depend on a result type.
         /// </summary>
         private double[] GetPointPositionsDownPipe(HammerBinaryResultFileReader reader, int elementID)
         {
-            if (m_PointDistancesCache == null || m_PointDistanceCacheExpirationTimer.ElapsedMilliseconds > CACHE_EXPIRATION_MS)
+            if (m_PointDistancesCache == null || m_PointDistancesCachedReader != reader || m_PointDistanceCacheExpirationTimer.ElapsedMilliseconds > CACHE_EXPIRATION_MS)
             {
                 m_PointDistancesCache = reader.GetPointPercentsDownPipeForAllPipes();
+                m_PointDistancesCachedReader = reader;
             }
             // Restarted on every call, so the 30 ms expiry is measured from the last access.
             m_PointDistanceCacheExpirationTimer.Start();
@@ -656,17 +660,19 @@ namespace Syrofen.Calculations.Hammer.Domain
         }
 
         /// <summary>
-        /// Single-slot cache of one result type's point values for every pipe. A request for
-        /// another result type reloads the whole table, so callers that alternate two types, such
-        /// as the pocket type and the pocket value, reload on each call.
+        /// Single-slot cache of one result type's point values for every pipe of one scenario's
+        /// reader. A request for another result type or scenario reloads the whole table, so
+        /// callers that alternate two types, such as the pocket type and the pocket value, reload
+        /// on each call.
         /// </summary>
         private double[] GetPointValuesAlongPipe(HammerBinaryResultFileReader reader, int elementID,ResultType resultType)
         {
             // The timer restarts on every call below, so the 30 ms expiry counts from the last
             // access, not from the load. Steady calls keep the cached table alive.
-            if (m_PointValuesAlongPipe == null || m_CachedResultType != (int)resultType || m_PointValueCacheExpirationTimer.ElapsedMilliseconds > CACHE_EXPIRATION_MS)
+            if (m_PointValuesAlongPipe == null || m_PointValuesCachedReader != reader || m_CachedResultType != (int)resultType || m_PointValueCacheExpirationTimer.ElapsedMilliseconds > CACHE_EXPIRATION_MS)
             {
                 m_PointValuesAlongPipe = reader.GetPointResultsAlongLinkForAllPipes(resultType);
+                m_PointValuesCachedReader = reader;
                 m_CachedResultType = (int) resultType;
             }
             m_PointValueCacheExpirationTimer.Start();
@@ -685,8 +691,8 @@ namespace Syrofen.Calculations.Hammer.Domain
         /// <summary>
         /// Reads both end values of one pipe in a single reader call and keeps them, so the usual
         /// Start-then-Stop request pair for the same pipe and result type costs one read. The entry
-        /// is replaced only when the result type or element ID changes; it has no time expiry,
-        /// unlike the point caches.
+        /// is replaced only when the scenario's reader, the result type or the element ID changes;
+        /// it has no time expiry, unlike the point caches.
         /// </summary>
         private double GetEndpointResultForElementID(
             HammerBinaryResultFileReader reader, 
@@ -695,9 +701,9 @@ namespace Syrofen.Calculations.Hammer.Domain
             int elementID)
         {
             double startValue, stopValue;
-            // Hits only when both the result type and the element ID match the last read; any
-            // other request overwrites the single entry.
-            if (m_IsEndPointDataCached && m_EndPointCachedResultType == resultType && m_EndPointCachedElementID == elementID)
+            // Hits only when the reader, the result type and the element ID match the last read;
+            // any other request overwrites the single entry.
+            if (m_IsEndPointDataCached && m_EndPointCachedReader == reader && m_EndPointCachedResultType == resultType && m_EndPointCachedElementID == elementID)
             {
                 startValue = m_EndPointCache[0];
                 stopValue = m_EndPointCache[1];
@@ -706,6 +712,7 @@ namespace Syrofen.Calculations.Hammer.Domain
             {
                 reader.GetPipeEndPointResultsForElementID(resultType, elementID, out startValue, out stopValue);
                 m_IsEndPointDataCached = true;
+                m_EndPointCachedReader = reader;
                 m_EndPointCachedResultType = resultType;
                 m_EndPointCachedElementID = elementID;
                 m_EndPointCache[0] = startValue;

@@ -19,7 +19,7 @@ namespace Syrofen.Calculations.Hammer.Tests
 		/// anticipator SV-1, a turbine T-1 (gate 100 % to 40 %), a gas vessel GV-1 and a pump PMP-1
 		/// to reservoir R-2; 5 ft^3/s in 24 in pipes P-1 to P-7 at 3000 ft/s.
 		/// </summary>
-		public static ModelFileWriter Plant()
+		public static ModelFileWriter Plant(float p1WaveSpeed = 3000f)
 		{
 			ModelFileWriter file = new ModelFileWriter();
 			file.Begin(1).Float(21, 3000f).Float(19, 1f).Int(20, 0).Int(18, 10).Float(27, -14f).End();
@@ -35,7 +35,7 @@ namespace Syrofen.Calculations.Hammer.Tests
 				.Node(5, 8, "R-2", 5000, 0, 90f, p => p.Float(Keywords.WATER_LEVEL, 100f))
 				.End();
 			return file.Begin(3)
-				.Pipe(1, "P-1", "R-1", "AV-1", 1000f, 24f, 3000f, 5f, 200f, 198f)
+				.Pipe(1, "P-1", "R-1", "AV-1", 1000f, 24f, p1WaveSpeed, 5f, 200f, 198f)
 				.Pipe(2, "P-2", "AV-1", "OR-1", 1000f, 24f, 3000f, 5f, 198f, 196f)
 				.Pipe(3, "P-3", "OR-1", "SV-1", 1000f, 24f, 3000f, 5f, 196f, 194f)
 				.Pipe(4, "P-4", "SV-1", "T-1", 1000f, 24f, 3000f, 5f, 194f, 192f)
@@ -47,10 +47,10 @@ namespace Syrofen.Calculations.Hammer.Tests
 
 		private static readonly double s_Surge = 3000 * (5 / Math.PI) / 32.174;   // a*V/g in the 24 in pipes
 
-		private static HammerResultDataConnection RunPlant(out DomainDataSet dataSet, out string resultFilename)
+		private static HammerResultDataConnection RunPlant(out DomainDataSet dataSet, out string resultFilename, float p1WaveSpeed = 3000f)
 		{
 			ArrayList notifications;
-			dataSet = ImportTests.Import(ImportTests.Save(Plant()), out notifications);
+			dataSet = ImportTests.Import(ImportTests.Save(Plant(p1WaveSpeed)), out notifications);
 			HammerEngineWrapper wrapper;
 			resultFilename = EngineTests.RunWrapper(dataSet, out wrapper);
 			return (HammerResultDataConnection)EngineTests.NewEngine(dataSet).ResultDataConnection;
@@ -160,6 +160,29 @@ namespace Syrofen.Calculations.Hammer.Tests
 			Assert.Empty(connection.ResultRecordDataBroker("HammerNodeResults").GetValuesForElementIDs(dataSet.DomainElementManager(55).ElementIDs(), scenarioID, "HammerNodeResults_MaximumTransientHead", 0));
 		}
 
+		/// <summary>A second scenario's results, here those of a run with a slower P-1, are not served from the first one's caches.</summary>
+		[Fact]
+		public void EachScenarioGetsItsOwnPipeResults()
+		{
+			DomainDataSet dataSet, slowerDataSet;
+			string resultFilename, slowerResultFilename;
+			HammerResultDataConnection connection = RunPlant(out dataSet, out resultFilename);
+			RunPlant(out slowerDataSet, out slowerResultFilename, 1500f);
+			int scenarioID = dataSet.ScenarioManager.ActiveScenarioID, otherScenarioID = scenarioID + 1, p1 = ImportTests.ID(dataSet, "P-1");
+			File.Copy(slowerResultFilename, connection.GetHammerResultFileName(otherScenarioID, HammerResultFileType.Hammer), true);
+			HammerResultDataConnection otherConnection = new HammerResultDataConnection(dataSet, null);
+			connection.Open(scenarioID);
+			connection.Open(otherScenarioID);
+			otherConnection.Open(otherScenarioID);
+
+			foreach (string field in new[] { "HammerPipeResults_MaxHeadAtStopNode", "MaxHeadValues" })
+			{
+				object expected = otherConnection.ResultRecordDataBroker("HammerPipeResults").GetValue(p1, otherScenarioID, field, 0);
+				connection.ResultRecordDataBroker("HammerPipeResults").GetValue(p1, scenarioID, field, 0);
+				Assert.Equal(expected, connection.ResultRecordDataBroker("HammerPipeResults").GetValue(p1, otherScenarioID, field, 0));
+			}
+		}
+
 		[Fact]
 		public void ResultFilesAreNamedAfterTheProjectFile()
 		{
@@ -203,6 +226,8 @@ namespace Syrofen.Calculations.Hammer.Tests
 
 			HmIDCollection twoPipes = new HmIDCollection { p1, ImportTests.ID(dataSet, "P-2") };
 			Assert.Equal(10, ((DataTableList)pipes.GetValuesForElementIDs(twoPipes, scenarioID, "MaxHeadValues", 0)[scenarioID]).Count);
+			pipes.GetValue(p1, scenarioID, "MaxVaporValues", 0);
+			Assert.Equal(air[4], ((DataTableList)pipes.GetValuesForElementIDs(twoPipes, scenarioID, "MaxAirVolumeValues", 0)[scenarioID]).Field("MaxAirVolumeValues_MaxAirVolume").GetValue(5));
 
 			// Air volume at a node with an air-type valve that is not an air valve, vapour volume at a vacuum-type one.
 			IResultRecordDataBroker nodes = connection.ResultRecordDataBroker("HammerNodeResults");
