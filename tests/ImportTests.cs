@@ -110,6 +110,24 @@ namespace Syrofen.Calculations.Hammer.Tests
 			Assert.Equal(new[] { 0.0, 3.0, 4.2, 82.5, 150.0, 195.0 }, PumpCurve(dataSet, "PMP-B"));
 		}
 
+		/// <summary>A variable-area surge tank holds its areas times the heights between them: 10 to 30 ft^2 over 10 ft, then 30 ft^2 over 10 ft.</summary>
+		[Fact]
+		public void AVariableAreaSurgeTankHoldsItsAreasTimesTheirHeights()
+		{
+			ModelFileWriter file = new ModelFileWriter();
+			file.Begin(1).Float(21, 3500f).End();
+			file.Begin(4).Table(1, 100f, 10f, 110f, 30f, 120f, 30f).End();
+			file.Begin(2).Node(22, 1, "ST-1", 0, 0, 100f, p => p.Int(80, 1)).End();
+			ArrayList notifications;
+			DomainDataSet dataSet = Import(Save(file), out notifications);
+
+			IDomainElementManager tanks = dataSet.DomainElementManager(308);
+			int tank = ID(dataSet, "ST-1");
+			Assert.Equal(500.0, (double)tanks.DomainElementField("VariableAreaTankSectionType_TotalActiveVolume", "Physical").GetValue(tank), 6);
+			CollectionList curve = (CollectionList)tanks.DomainElementField("DepthRatioVolumeRatioCurve", "Physical").GetValue(tank);
+			Assert.Equal(new[] { 0.0, 0.4, 1.0 }, curve.Field("DepthRatioVolumeRatioCurve_VolumeRatio").GetValues().Values.Cast<double>().OrderBy(x => x));
+		}
+
 		/// <summary>The pump's curve: its discharges, then its heads, each in ascending order.</summary>
 		private static double[] PumpCurve(DomainDataSet dataSet, string pump)
 		{
@@ -183,6 +201,19 @@ namespace Syrofen.Calculations.Hammer.Tests
 			int pumpDefinition = (int)dataSet.DomainElementManager(68).DomainElementField("Physical_PumpDefinitionID", "Physical").GetValue(ID(dataSet, "PMP-1"));
 			Assert.Equal(pumpSpeed, dataSet.SupportElementManager(51).SupportElementField("IdahoPumpDefinition_SpecificSpeed").GetValue(pumpDefinition));
 			Assert.Equal(turbineSpeed, dataSet.DomainElementManager(300).DomainElementField("Hammer_SpecificSpeed", "Hammer").GetValue(ID(dataSet, "T-1")));
+		}
+
+		[Fact]
+		public void APumpShutAfterADelayMaySpinInReverseWhenItsFileAllowsIt()
+		{
+			ModelFileWriter file = new ModelFileWriter();
+			file.Begin(1).End();
+			file.Begin(2).Node(25, 1, "PMP-1", 0, 0, 10f, p => p.Int(Keywords.PSTD_REVERSE_ALLOW, Keywords.REVERSE_TURBINE_ALLOW)).End();
+			ArrayList notifications;
+			DomainDataSet dataSet = Import(Save(file), out notifications);
+
+			int pumpDefinition = (int)dataSet.DomainElementManager(68).DomainElementField("Physical_PumpDefinitionID", "Physical").GetValue(ID(dataSet, "PMP-1"));
+			Assert.Equal(true, dataSet.SupportElementManager(51).SupportElementField("IdahoPumpDefinition_ReverseSpinAllowed").GetValue(pumpDefinition));
 		}
 
 		[Fact]

@@ -2275,7 +2275,9 @@ namespace Syrofen.Calculations.Hammer.Domain.Import
 				nextPipeID = pipeID;
 			}
 
-			// append the last pipe's ends
+			// append the last pipe's ends; a path whose first pipe was not created stays empty
+			if (nextPipeID < 0)
+				return resultList;
 			resultList.Add(nextPipeID);
 			resultList.Add(prevEndNodeID);
 			return resultList;

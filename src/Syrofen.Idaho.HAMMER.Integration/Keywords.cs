@@ -14,7 +14,7 @@ namespace Syrofen.Idaho.HAMMER.Integration
 		/// <summary>The node state of a pump that is off.</summary>
 		public const byte OFF = 1;
 
-		/// <summary>The reverse-spin value that does not allow the pump to spin in reverse.</summary>
+		/// <summary>The reverse-spin value that allows the pump to spin in reverse.</summary>
 		public const byte REVERSE_TURBINE_ALLOW = 0;
 
 		#endregion

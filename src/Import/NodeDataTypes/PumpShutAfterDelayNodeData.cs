@@ -90,8 +90,8 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
                     m_SpecificSpeed = TranslateSpecificSpeed(reader.ReadInt());
                     break;
                 case Keywords.PSTD_REVERSE_ALLOW:
-                    // Reverse spin is allowed for every stored value except REVERSE_TURBINE_ALLOW.
-                    m_AllowReverseSpin = (reader.ReadInt() != Keywords.REVERSE_TURBINE_ALLOW);
+                    // Reverse spin is allowed only for the stored value REVERSE_TURBINE_ALLOW.
+                    m_AllowReverseSpin = (reader.ReadInt() == Keywords.REVERSE_TURBINE_ALLOW);
                     break;
                 case Keywords.PSTD_POWER_EFFICIENCY:
                     m_PercentEfficiency = reader.ReadFloat();

@@ -238,17 +238,14 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 			return ( float ) volume;
 		}
 
-		/// <summary>Calculates volume based on level and equivalent diameter.</summary>
+		/// <summary>Calculates volume based on level and area.</summary>
 		/// <param name="level">Water level.</param>
-		/// <param name="equivalentDiameter">Equivalent diameter.</param>
+		/// <param name="area">Area.</param>
 		/// <returns>Volume.</returns>
-		double CalculateVolume( double level, double equivalentDiameter )
+		double CalculateVolume( double level, double area )
 		{
-			const double QUARTER = 1.0/4.0;
-
-			// Gives the volume of a cylinder: pi/4 times d squared times h. Example: d 2 and h 3
-			// gives about 9.42.
-			return Math.Pow( equivalentDiameter , 2.0 )*level*Math.PI*QUARTER;
+			// Gives the volume of a prism: area times h. Example: area 2 and h 3 gives 6.
+			return area*level;
 		}
 
 		/// <summary>Gets max tank level.</summary>
