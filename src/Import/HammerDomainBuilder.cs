@@ -2275,9 +2275,12 @@ namespace Syrofen.Calculations.Hammer.Domain.Import
 				nextPipeID = pipeID;
 			}
 
-			// append the last pipe's ends; a path whose first pipe was not created stays empty
+			// append the last pipe's ends; a path whose first pipe was not created stays empty, and
+			// one cut after its first pipe still starts with that pipe's first node
 			if (nextPipeID < 0)
 				return resultList;
+			if (resultList.Count == 0)
+				resultList.Add(prevStartNodeID);
 			resultList.Add(nextPipeID);
 			resultList.Add(prevEndNodeID);
 			return resultList;
