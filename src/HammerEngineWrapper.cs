@@ -157,10 +157,10 @@ namespace Syrofen.Calculations.Hammer.Domain
     HammerExportFormat DetermineExportFormat()
     {
       // A missing key or 0 selects HammerEngine10. Any nonzero value selects Hammer71FormatOnly.
-      uint useLongFormat = Kernel32Dll.GetPrivateProfileInt("HAMMER", "UseShortInpFormat", 
+      uint useShortFormat = Kernel32Dll.GetPrivateProfileInt("HAMMER", "UseShortInpFormat", 
         0,
         Path.Combine(ApplicationPath, "syrofen.ini"));
-      if (useLongFormat == 0)
+      if (useShortFormat == 0)
       {
          return HammerExportFormat.HammerEngine10;
       }

@@ -430,9 +430,9 @@ namespace Syrofen.Calculations.Hammer.Domain
                         // Parsed with the invariant culture because the engine writes a dot as the
                         // decimal separator. Tagged with the length unit so that it is shown in
                         // the user's unit system.
-                        double foo = double.Parse(messageTokens[2], CultureInfo.InvariantCulture);
+                        double crossingDistance = double.Parse(messageTokens[2], CultureInfo.InvariantCulture);
                         userNotifications = engineInput.CreateWarningUserNotification(elementId, (MessageKeys)userResultsMessageKey, userResultsMessageKey,
-                            new object[] { foo }, new Unit[] { UnitOptions.LengthUnit });
+                            new object[] { crossingDistance }, new Unit[] { UnitOptions.LengthUnit });
                         break;
                     }
                 case 2217: //Hammer_W002217=Pipe $ reference to element $ is not valid.

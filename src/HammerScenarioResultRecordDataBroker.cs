@@ -41,11 +41,11 @@ namespace Syrofen.Calculations.Hammer.Domain
             case "HmiScenarioResultRecord_SpecificGravity":
                return resultReader.GetSystemDoubleValue(SystemDataSectionDoubleItem.SpecificGravity);
             case "HmiScenarioResultRecord_WaveSpeed":
-               double h = resultReader.GetSystemDoubleValue(SystemDataSectionDoubleItem.WaveSpeed);
+               double waveSpeed = resultReader.GetSystemDoubleValue(SystemDataSectionDoubleItem.WaveSpeed);
                // A wave speed of zero is treated as having no result and comes back as NaN, in
                // line with other missing values.
-               if (h == 0) { return Double.NaN; }
-               return h;
+               if (waveSpeed == 0) { return Double.NaN; }
+               return waveSpeed;
             case "HmiScenarioResultRecord_VaporPressure":
                return resultReader.GetSystemDoubleValue(SystemDataSectionDoubleItem.VaporPressure);
 
