@@ -39,7 +39,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
       {
          switch (type)
          {
-            case 11:
+            case Keywords.DIAMETER:
                m_Diameter = reader.ReadFloat();
                break;
             case 39:

@@ -68,10 +68,10 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
          switch (type)
          {
             // Codes 41 and 42 carry the large outflow diameter and the inflow diameter.
-            case 11:
+            case Keywords.DIAMETER:
                m_SmallOutflowDiameter = reader.ReadFloat();
                break;
-            case 22:
+            case Keywords.AIR_INITIAL_VOLUME:
                m_InitialVolumeOfGas = reader.ReadFloat();
                break;
             case 40:

@@ -56,7 +56,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
       {
          switch (type)
          {
-            case 2:
+            case Keywords.INITIAL_FLOW:
                m_InitialFlow = reader.ReadFloat();
                break;
             case 14:

@@ -48,7 +48,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
       {
          switch (type)
          {
-            case 2:
+            case Keywords.INITIAL_FLOW:
                m_InitialFlow = reader.ReadFloat();
                break;
             // Code 30 names the upstream pipe, which gives this valve its direction.

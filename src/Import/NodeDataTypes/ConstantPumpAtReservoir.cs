@@ -46,14 +46,14 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
       {
          switch (type)
          {
-            case 100:
+            case Keywords.WATER_LEVEL:
                m_WaterLevel = reader.ReadFloat();
                break;
             case 1:
                m_PressureHead = reader.ReadFloat();
                break;
             // Nominal flow is read to keep the reader aligned, then discarded for this pump type.
-            case 2:
+            case Keywords.NOMINAL_FLOW:
                reader.ReadFloat(); //nominal flow
                break;
             // Code 108 is consumed and discarded.

@@ -26,7 +26,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
          switch (type)
          {
             // A NaN nominal flow is read but ignored, so the inherited value stays as it was.
-            case 2:
+            case Keywords.NOMINAL_FLOW:
                float nominalFlow = reader.ReadFloat();
                if (!float.IsNaN(nominalFlow))
                   m_NominalFlow = nominalFlow;

@@ -93,7 +93,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
       {
          switch (type)
          {
-            case 11:
+            case Keywords.SURGE_TANK_DIAMETER:
                m_Diameter = reader.ReadFloat();
                break;
             case 72:
@@ -116,7 +116,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
             case 76:
                m_ElevationOfRiserTop = reader.ReadFloat();
                break;
-            case 53:
+            case Keywords.SRG_ELEV_TOP_TANK:
                m_ElevationOfTopOfTank = reader.ReadFloat();
                break;
             default:

@@ -56,7 +56,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 
                 // Keyword number 12 carries the orifice diameter here, while the valve node reads
                 // and discards a float under the same number.
-                case 12:
+                case Keywords.ORIFICE_DIAMETER:
                     m_OrificeDiameter = reader.ReadFloat();
                     break;
                                     

@@ -61,8 +61,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
                     m_TimeOfOperation = reader.ReadFloat();
                     break;
 
-                // The pressure drop is matched by the raw keyword number 14.
-                case 14:
+                case Keywords.PRESSURE_DROP:
                     m_PressureDrop = reader.ReadFloat();
                     break;
 

@@ -95,7 +95,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 				case 39:
 					m_TimeToClose = reader.ReadFloat();
 					break;
-				case 11:
+				case Keywords.DIAMETER:
 					m_Diameter = reader.ReadFloat();
 					break;
 				case 33:

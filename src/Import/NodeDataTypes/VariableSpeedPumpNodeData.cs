@@ -202,7 +202,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 		{
 			switch (type )
 			{
-				case 2:
+				case Keywords.NOMINAL_FLOW:
 					// If Nominal Value is < 0, getting NaN.
 					float flowValue = reader.ReadFloat();
 					if ( !float.IsNaN ( flowValue ) )
@@ -220,7 +220,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 				case 38:
 					m_TimeOfOperation = reader.ReadFloat();
 					break;
-				case 11:
+				case Keywords.DIAMETER:
 					m_Diameter = reader.ReadFloat();
 					break;
 				case 60:
@@ -234,7 +234,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 						m_ControlVariable = ( VariableSpeedType_ControlVariableEnum )controlVariable;
 					}
 					break;
-				case 63:
+				case Keywords.INERTIA:
 					m_InertiaOfPump = reader.ReadFloat();
 					break;
 				case 68:

@@ -254,16 +254,16 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 				case 28:
 					m_TimeDelay = reader.ReadFloat();
 					break;
-				case 38:
+				case Keywords.VLV_TIME_OPERATION:
 					m_TimeOfOperation = reader.ReadFloat();
 					break;
-				case 11:
+				case Keywords.DIAMETER:
 					m_Diameter = reader.ReadFloat();
 					break;
 				case 33:
 					m_DischargeCoefficient = reader.ReadFloat();
 					break;
-				case 34:
+				case Keywords.VALVE_TYPE:
 					switch( reader.ReadInt () )
 					{
 						case 0:
@@ -298,7 +298,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
 					//Pipe valve diameter.Used only for Needle valve.
 					reader.ReadFloat();	
 					break;
-				case 27:
+				case Keywords.OPERATING_RULE_ID:
 					m_OperatingRuleCurveID = reader.ReadInt ();
 					break;
 				case 81:
