@@ -273,10 +273,9 @@ namespace Syrofen.Calculations.Hammer.Domain
         // The Java builder is given the file name and its directory as separate arguments.
         string hofFilenameNoPath = Path.GetFileName(hofFilename);
         string hofPath = Path.GetDirectoryName(hofFilename);
-        string fortranFilesDirectory = fortranFilesPath;
         string indicator = "1";
 
-        string javaArguments = string.Format("{0} \"{1}\" \"{2}\" \"{3}\" {4}", javaLaunchCommandLine, hofFilenameNoPath, hofPath, fortranFilesDirectory, indicator) ;
+        string javaArguments = string.Format("{0} \"{1}\" \"{2}\" \"{3}\" {4}", javaLaunchCommandLine, hofFilenameNoPath, hofPath, fortranFilesPath, indicator) ;
         result = RunJavaEXE(javaArguments, ApplicationPath);
       }
       else

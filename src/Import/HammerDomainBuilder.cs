@@ -1670,7 +1670,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import
 				}
 			}
 
-			((IEditField)patternCollectionField).SetValue(newPatternID, (object)patternCurveCollection);
+			((IEditField)patternCollectionField).SetValue(newPatternID, patternCurveCollection);
 
 			return newPatternID;
 		}

@@ -13,13 +13,11 @@ namespace Syrofen.Idaho.HAMMER.Integration.Support
 	public class UnitOptions
 	{
 		private UnitType m_UnitType;
-		private double m_Factor;
 
 		/// <param name="factor">The scale of the engine's values; 1.0 is none.</param>
 		public UnitOptions(UnitType unitType, double factor)
 		{
 			m_UnitType = unitType;
-			m_Factor = factor;
 		}
 
 		public Unit LengthUnit
