@@ -104,7 +104,7 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
             {
                 case Keywords.USER_DEFINED_CURVE:
                     // A stored 0 means sinusoidal; any other value means a user-defined curve.
-                    m_IsSinusoidal = (reader.ReadInt() == 0 ? true : false);
+                    m_IsSinusoidal = (reader.ReadInt() == 0);
                     break;
 
                 case Keywords.PATTERN_FLOW_HEAD:

@@ -91,10 +91,10 @@ namespace Syrofen.Calculations.Hammer.Domain.Import.NodeDataTypes
                     break;
 
                 case Keywords.VALVE_TYPE:
-                    int valueType = reader.ReadInt();
-                    if (Enum.IsDefined(typeof(SAVValveTypeEnum), valueType))
+                    int valveType = reader.ReadInt();
+                    if (Enum.IsDefined(typeof(SAVValveTypeEnum), valveType))
                     {
-                        m_SAVValveType = (SAVValveTypeEnum)valueType;
+                        m_SAVValveType = (SAVValveTypeEnum)valveType;
                     }
                     break;
                 // This keyword is matched by its raw number and its float value is discarded.
